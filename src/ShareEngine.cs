@@ -1,0 +1,14 @@
+using UnityEngine;
+
+/// <summary>
+/// Shares through the first GeneralSharing found and does nothing if there is none.
+/// </summary>
+public class ShareEngine : MonoBehaviour {
+	public void ShareScreenShot(){
+		GeneralSharing mGeneralSharing=GameObject.FindObjectOfType<GeneralSharing>();
+		if(mGeneralSharing!=null){
+			mGeneralSharing.OnAndroidMediaSharingClick ();
+		}
+
+	}
+}
