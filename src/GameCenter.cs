@@ -24,6 +24,7 @@ public class GameCenter : MonoBehaviour
 
 				Debug.Log (Social.localUser.authenticated);
 				if(!isAuthent){
+						Social.localUser.Authenticate (HandleAuthenticated);
 				}
 		}
 
@@ -44,6 +45,7 @@ public class GameCenter : MonoBehaviour
 		public void ReportScore(string leaderboardId, long score)
 		{ 
 				if(isAuthent){
+						Social.ReportScore (score, leaderboardId, HandleScoreReported);
 				}
 		}
 	 
@@ -55,6 +57,7 @@ public class GameCenter : MonoBehaviour
 		public void GetAchievement(string achievementID,double progress)
 		{
 				if (isAuthent){
+						Social.ReportProgress (achievementID, progress, HandleAchievementReported);
 				}
 		}
 
@@ -65,6 +68,7 @@ public class GameCenter : MonoBehaviour
 		public void ShowLeaderboard()
 		{
 				if (isAuthent){
+						Social.ShowLeaderboardUI ();
 				} else {
 						Debug.Log ("***** show leaderboard fail because is not authenticated");
 				}
@@ -73,6 +77,7 @@ public class GameCenter : MonoBehaviour
 		public void ShowAchievement()
 		{
 				if (isAuthent){
+						Social.ShowAchievementsUI ();
 				} else {
 						Debug.Log ("***** show achievement fail because is not authenticated");
 				}
