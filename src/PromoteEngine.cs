@@ -15,6 +15,7 @@ public class PromoteEngine : MonoBehaviour,Engine
 	private Texture2D newTexture;
 	private PromoteIconPanel mIconPanel;
 	public string appName="PlatBoy";
+	public string promoteServiceUrl="https://promote-service.example/promote/game/";
 	private string mPicUrl=string.Empty;
 	private string mAppUrl=string.Empty;
 
@@ -64,7 +65,7 @@ public class PromoteEngine : MonoBehaviour,Engine
 	 * 从网络获取配置
 	 */
 	IEnumerator LoadNetworkConfig(){
-		string url="https://promote-service.example/promote/game/"+appName;
+		string url=promoteServiceUrl+appName;
 		WWW w=new WWW(url);
 		while(!w.isDone){
 			yield return new WaitForEndOfFrame();
