@@ -31,10 +31,11 @@ public class JobTests : IDisposable
 
 	string Serve(string name, byte[] bytes)
 	{
-		string path = Path.Combine(dir, name);
-		File.WriteAllBytes(path, bytes);
-		return new Uri(path).AbsoluteUri;
+		File.WriteAllBytes(Path.Combine(dir, name), bytes);
+		return Url(name);
 	}
+
+	string Url(string name) { return new Uri(Path.Combine(dir, name)).AbsoluteUri; }
 
 	// The header of a PNG of width w and height h: enough for its size.
 	static byte[] Png(int w, int h) { return new byte[] { 0x89, 80, 78, 71, 13, 10, 26, 10, 0, 0, 0, 13, 73, 72, 68, 82, 0, 0, 0, (byte)w, 0, 0, 0, (byte)h }; }
@@ -128,7 +129,7 @@ public class JobTests : IDisposable
 	{
 		PlayerPrefs.SetInt("config_version", 1);
 		PlayerPrefs.SetString("config_text", Config(1, Game("cached", "file:///cached.png", 1)));
-		Start(new Uri(Path.Combine(dir, "missing.json")).AbsoluteUri);
+		Start(Url("missing.json"));
 		Assert.Contains("onLoadIconConfig url:file:///cached.png", Out);
 	}
 
@@ -153,7 +154,7 @@ public class JobTests : IDisposable
 		string doc = "{\"name\":\"x\",\"pic_url\":\"" + Serve("image.png", Png(4, 5)) + "\",\"app_url\":\"market://image\"}";
 		Serve("game/PlatBoy", doc);
 		// Without ConfigEngine, whose game's store URL would race the service's app_url.
-		var scene = Start("", new Uri(dir + "/game/").AbsoluteUri, s => s.config.enabled = false);
+		var scene = Start("", Url("game/"), s => s.config.enabled = false);
 		Assert.Equal(doc, PlayerPrefs.GetString("key_local_conf"));
 		Assert.Contains("PromoteImagePanel shows a 4x5 image\nPromoteImagePanel shown\nAnalytics event: PromoteShow", Out);
 		scene.promoteButtons.OnPromoteImageClick();
@@ -163,7 +164,7 @@ public class JobTests : IDisposable
 	[Fact]
 	public void AFailedPromoteFetchShowsNothing()
 	{
-		Start("", new Uri(dir + "/none/").AbsoluteUri);
+		Start("", Url("none/"));
 		Assert.DoesNotContain("PromoteImagePanel shown", Out);
 	}
 
