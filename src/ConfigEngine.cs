@@ -85,18 +85,18 @@ public class ConfigEngine : MonoBehaviour
 	{
 		parseConfigs ();
 		
-		// Weighted pick: with weights 2 and 3, rr is in 0..5; 0..2 picks the first and 3..5 the
-		// second, so the first game also gets the extra value 0.
+		// Weighted pick: with weights 2 and 3, rr is in 0..4; 0..1 picks the first and 2..4 the
+		// second.
 		int total_weight = 0;
 		foreach (Game g in mConfig.games) {
 			total_weight += g.weight;
 		}
-		// The int overload of Random.Range excludes the max, so +1 makes total_weight reachable.
-		int rr = UnityEngine.Random.Range(0 ,total_weight+1);
+		// The int overload of Random.Range excludes the max.
+		int rr = UnityEngine.Random.Range(0 ,total_weight);
 		int cur_w= 0;
 		foreach (Game g in mConfig.games) {
 			cur_w += g.weight;
-			if (rr <= cur_w) {
+			if (rr < cur_w) {
 				PromoteEngine.sInstance.onLoadIconConfig (g.pic_url,g.store_url);
 				return;
 			}
@@ -112,7 +112,7 @@ public class ConfigEngine : MonoBehaviour
 		int showAdRate = 1;
 		foreach (CommonCfg cfg in mConfig.configs) {
 			if ("InterAdSample".Equals (cfg.key)) {
-				float sample = float.Parse (cfg.value);
+				float sample = float.Parse (cfg.value, System.Globalization.CultureInfo.InvariantCulture);
 			} else if ("AdmobWeight".Equals (cfg.key)) {
 				showAdRate = int.Parse (cfg.value);
 			} else if ("VungleWeight".Equals (cfg.key)) {

@@ -27,11 +27,15 @@ public class PromoteEngine : MonoBehaviour,Engine
 	public PromoteMode mMode;
 	private static string KEY_LOCAL_CONF="key_local_conf";
 	public static PromoteEngine sInstance;
+	// Set on Awake, before any Start, so ConfigEngine finds it whichever starts first, even when
+	// FEngine switches it off.
+	void Awake ()
+	{
+		sInstance=this;
+	}
 	// Use this for initialization
 	void Start ()
 	{
-		// Set on Start, so the last PromoteEngine to start is the one sInstance points to.
-		sInstance=this;
 		if(mMode==PromoteMode.MODE_IMAGE){
 			StartCoroutine (LoadNetworkConfig ());
 		}else if(mMode==PromoteMode.MODE_ICON){
@@ -72,10 +76,11 @@ public class PromoteEngine : MonoBehaviour,Engine
 		}
 		if(w.error!=null){
 			Debug.LogError(w.error);
+		}else{
+			// The response is cached before parsing; on error the cached config is kept. Either
+			// way LoadLocalConfig reads it back from PlayerPrefs.
+			PlayerPrefs.SetString(KEY_LOCAL_CONF,w.text);
 		}
-		// The response is cached before parsing, so LoadLocalConfig always reads it back from
-		// PlayerPrefs.
-		PlayerPrefs.SetString(KEY_LOCAL_CONF,w.text);
 		LoadLocalConfig();
  	}
 	public void onLoadIconConfig(string icon_url,string store_url){
@@ -92,6 +97,10 @@ public class PromoteEngine : MonoBehaviour,Engine
 		string imgPath=GetFilePath ()+GetFileName (mIconUrl);
 			WWW w = new WWW(mIconUrl);
 			yield return w;
+		if(w.error!=null){
+			Debug.LogError(w.error);
+			yield break;
+		}
 		newTexture = w.texture;
 		// Encoded before showing so the same bytes can be written to the cache file below.
 		byte[] pngData=newTexture.EncodeToPNG();
@@ -119,7 +128,7 @@ public class PromoteEngine : MonoBehaviour,Engine
 	}
 
 	IEnumerator loadLocalIcon(){
-		string iconPath="file:///"+GetFilePath()+GetFileName(mIconUrl);
+		string iconPath="file://"+GetFilePath()+GetFileName(mIconUrl);
 		Debug.Log("loadLocalImage:"+iconPath);
 		WWW w = new WWW(iconPath);
 		yield return w;
@@ -159,6 +168,10 @@ public class PromoteEngine : MonoBehaviour,Engine
 		}else{
 		WWW w = new WWW(mPicUrl);
 		yield return w;
+		if(w.error!=null){
+			Debug.LogError(w.error);
+			yield break;
+		}
 		newTexture = w.texture;
 		byte[] pngData=newTexture.EncodeToPNG();
 
@@ -179,7 +192,7 @@ public class PromoteEngine : MonoBehaviour,Engine
 	}
 	//loadLocalImage
 	IEnumerator loadLocalImage(){
-		string imgPath="file:///"+GetFilePath()+GetFileName(mPicUrl);
+		string imgPath="file://"+GetFilePath()+GetFileName(mPicUrl);
 		Debug.Log("loadLocalImage:"+imgPath);
 		WWW w = new WWW(imgPath);
 		yield return w;
@@ -192,7 +205,7 @@ public class PromoteEngine : MonoBehaviour,Engine
 		}
 	}
 	private string GetFilePath() {
-		return "jar:file://" + Application.dataPath+"!/assets/";
+		return Application.persistentDataPath+"/";
 	}
 	private string GetFileName(string url) {
 		// The file name is the URL's hash code in decimal, e.g. a hash of -12345 gives "-12345".

@@ -73,7 +73,7 @@ namespace UnityEngine
 			if (Step(routine)) running.Add(routine);
 		}
 
-		// One frame: OnEnable, then Start, for the components added since the last frame; Update;
+		// One frame: Awake and OnEnable, then Start, for the components added since the last frame; Update;
 		// then one step of each coroutine started before this frame that waits on no unfinished WWW.
 		// True while any coroutine still runs.
 		public static bool RunFrame()
@@ -81,7 +81,7 @@ namespace UnityEngine
 			var stepping = running.ToList();
 			for (var added = Unawoken(); added.Count > 0; added = Unawoken())
 			{
-				foreach (var b in added) { b.awake = true; if (b.enabled) b.Call("OnEnable"); }
+				foreach (var b in added) { b.awake = true; b.Call("Awake"); if (b.enabled) b.Call("OnEnable"); }
 				foreach (var b in added) if (b.enabled) { b.started = true; b.Call("Start"); }
 			}
 			foreach (var b in scene.OfType<MonoBehaviour>().Where(b => b.started && b.enabled).ToList()) b.Call("Update");
@@ -182,7 +182,7 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		public static string dataPath = AppContext.BaseDirectory.TrimEnd('/');
+		public static string persistentDataPath = Path.Combine(AppContext.BaseDirectory, "persistentData");
 		public static void OpenURL(string url) { Console.WriteLine("OpenURL " + url); }
 	}
 

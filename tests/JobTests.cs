@@ -19,6 +19,7 @@ public class JobTests : IDisposable
 	{
 		MonoBehaviour.Clear();
 		PlayerPrefs.DeleteAll();
+		PromoteEngine.sInstance = null;
 		Console.SetOut(output);
 	}
 
@@ -67,6 +68,7 @@ public class JobTests : IDisposable
 		Assert.Contains("Analytics session: app key example-app-key, channel GooglePlay", Out);
 		Assert.NotNull(scene.engine.GetComponent<GameCenter>());
 		Assert.Null(scene.engine.GetComponent<ChartboostEngine>());
+		Assert.DoesNotContain("Exception", Out);
 	}
 
 	[Fact]
@@ -159,13 +161,29 @@ public class JobTests : IDisposable
 		Assert.Contains("PromoteImagePanel shows a 4x5 image\nPromoteImagePanel shown\nAnalytics event: PromoteShow", Out);
 		scene.promoteButtons.OnPromoteImageClick();
 		Assert.Contains("OpenURL market://image\nAnalytics event: PromoteOpen", Out);
+		// A later start shows the cached picture, though the service no longer has it.
+		File.Delete(Path.Combine(dir, "image.png"));
+		MonoBehaviour.Clear();
+		Start("", Url("game/"), s => s.config.enabled = false);
+		Assert.Contains("PromoteImagePanel shows a 4x5 image\nPromoteImagePanel shown\nAnalytics event: PromoteShow\nload local", Out);
 	}
 
 	[Fact]
-	public void AFailedPromoteFetchShowsNothing()
+	public void AFailedPromoteFetchKeepsTheCachedConfigAndAFailedImageIsNotShown()
 	{
 		Start("", Url("none/"));
 		Assert.DoesNotContain("PromoteImagePanel shown", Out);
+		string doc = "{\"name\":\"x\",\"pic_url\":\"" + Url("image.png") + "\",\"app_url\":\"market://image\"}";
+		PlayerPrefs.SetString("key_local_conf", doc);
+		MonoBehaviour.Clear();
+		Start("", Url("none/"), s => s.config.enabled = false);
+		Assert.Equal(doc, PlayerPrefs.GetString("key_local_conf"));
+		Assert.DoesNotContain("PromoteImagePanel shown", Out);
+		// Once the image can be had, it is downloaded and shown.
+		Serve("image.png", Png(4, 5));
+		MonoBehaviour.Clear();
+		Start("", Url("none/"), s => s.config.enabled = false);
+		Assert.Contains("PromoteImagePanel shows a 4x5 image", Out);
 	}
 
 	[Fact]
