@@ -17,7 +17,6 @@ public class JobTests : IDisposable
 
 	public JobTests()
 	{
-		MonoBehaviour.Clear();
 		PlayerPrefs.DeleteAll();
 		PromoteEngine.sInstance = null;
 		Console.SetOut(output);
@@ -51,9 +50,10 @@ public class JobTests : IDisposable
 		return "{\"type\":0,\"name\":\"" + name + "\",\"pic_url\":\"" + picUrl + "\",\"store_url\":\"market://" + name + "\",\"weight\":" + weight + "}";
 	}
 
-	// Builds the example's scene, sets it up as the Inspector would, and runs frames until idle.
+	// Builds the example's scene afresh, sets it up as the Inspector would, and runs frames until idle.
 	Scene Start(string configUrl = "", string promoteUrl = null, Action<Scene> setUp = null)
 	{
+		MonoBehaviour.Clear();
 		var scene = new Scene(configUrl, promoteUrl);
 		setUp?.Invoke(scene);
 		Scene.Run();
@@ -142,7 +142,6 @@ public class JobTests : IDisposable
 		PlayerPrefs.SetString("config_text", Config(1, Game("a", "file:///a.png", 1) + "," + Game("z", "file:///z.png", 0)));
 		for (int i = 0; i < 20; i++)
 		{
-			MonoBehaviour.Clear();
 			Start();
 		}
 		Assert.Contains("url:file:///a.png", Out);
@@ -163,7 +162,6 @@ public class JobTests : IDisposable
 		Assert.Contains("OpenURL market://image\nAnalytics event: PromoteOpen", Out);
 		// A later start shows the cached picture, though the service no longer has it.
 		File.Delete(Path.Combine(dir, "image.png"));
-		MonoBehaviour.Clear();
 		Start("", Url("game/"), s => s.config.enabled = false);
 		Assert.Contains("PromoteImagePanel shows a 4x5 image\nPromoteImagePanel shown\nAnalytics event: PromoteShow\nload local", Out);
 	}
@@ -175,13 +173,11 @@ public class JobTests : IDisposable
 		Assert.DoesNotContain("PromoteImagePanel shown", Out);
 		string doc = "{\"name\":\"x\",\"pic_url\":\"" + Url("image.png") + "\",\"app_url\":\"market://image\"}";
 		PlayerPrefs.SetString("key_local_conf", doc);
-		MonoBehaviour.Clear();
 		Start("", Url("none/"), s => s.config.enabled = false);
 		Assert.Equal(doc, PlayerPrefs.GetString("key_local_conf"));
 		Assert.DoesNotContain("PromoteImagePanel shown", Out);
 		// Once the image can be had, it is downloaded and shown.
 		Serve("image.png", Png(4, 5));
-		MonoBehaviour.Clear();
 		Start("", Url("none/"), s => s.config.enabled = false);
 		Assert.Contains("PromoteImagePanel shows a 4x5 image", Out);
 	}
