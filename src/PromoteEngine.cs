@@ -51,11 +51,11 @@ public class PromoteEngine : MonoBehaviour,Engine
 		string jsonStr=PlayerPrefs.GetString(KEY_LOCAL_CONF);
 		// If no config is cached, nothing is shown and no download starts.
 		if(jsonStr!=null&&!string.Empty.Equals(jsonStr)){
-			LitJson.JsonData jsonArray=LitJson.JsonMapper.ToObject(jsonStr);
-			Debug.Log("name="+jsonArray["name"]+" pic_url="+jsonArray["pic_url"]+" app_url="+jsonArray["app_url"]);
+			LitJson.JsonData jsonConfig=LitJson.JsonMapper.ToObject(jsonStr);
+			Debug.Log("name="+jsonConfig["name"]+" pic_url="+jsonConfig["pic_url"]+" app_url="+jsonConfig["app_url"]);
 			// These casts require pic_url and app_url to be JSON strings.
-			mPicUrl=(string)jsonArray["pic_url"];
-			mAppUrl=(string)jsonArray["app_url"];
+			mPicUrl=(string)jsonConfig["pic_url"];
+			mAppUrl=(string)jsonConfig["app_url"];
 			if(mMode==PromoteMode.MODE_IMAGE){
 				StartCoroutine (GetImage ());
 			}else if(mMode==PromoteMode.MODE_ICON){
@@ -94,7 +94,6 @@ public class PromoteEngine : MonoBehaviour,Engine
 		// With no icon URL set, nothing is downloaded.
 		if(string.IsNullOrEmpty(mIconUrl))
 			yield break;
-		string imgPath=GetFilePath ()+GetFileName (mIconUrl);
 			WWW w = new WWW(mIconUrl);
 			yield return w;
 		if(w.error!=null){
@@ -209,8 +208,7 @@ public class PromoteEngine : MonoBehaviour,Engine
 	}
 	private string GetFileName(string url) {
 		// The file name is the URL's hash code in decimal, e.g. a hash of -12345 gives "-12345".
-		string name=url.GetHashCode()+string.Empty;
-		return name;
+		return url.GetHashCode()+string.Empty;
 	}
 	public void hidePromotePanel(){
 		mImagePanel.SetActive(false);
