@@ -52,10 +52,9 @@ public class RateEngine : MonoBehaviour {
 
 		long curTime=TimeHelper.getCurTimeInMillySecond ();
 		getLastShowTime ();
-		long daySpan=sDayInMillySecond;
 		// With no stored time, lastShowTime is 0, so the first check shows the dialog. With
 		// dayInterval 3 the gap is 259,200,000 ms.
-		if((curTime-lastShowTime)>dayInterval*daySpan){
+		if((curTime-lastShowTime)>dayInterval*sDayInMillySecond){
 			showRateDlg ();
 		}
 	}
