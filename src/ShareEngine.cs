@@ -5,9 +5,9 @@ using UnityEngine;
 /// </summary>
 public class ShareEngine : MonoBehaviour {
 	public void ShareScreenShot(){
-		GeneralSharing mGeneralSharing=GameObject.FindObjectOfType<GeneralSharing>();
-		if(mGeneralSharing!=null){
-			mGeneralSharing.OnAndroidMediaSharingClick ();
+		GeneralSharing generalSharing=GameObject.FindObjectOfType<GeneralSharing>();
+		if(generalSharing!=null){
+			generalSharing.OnAndroidMediaSharingClick ();
 		}
 
 	}
